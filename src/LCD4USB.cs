@@ -64,7 +64,7 @@ namespace Examples
 			{
 				if (++xpos > columns)
 					break;
-				lcd_enqueue(LCD_DATA | ctrl, c);
+				lcd_enqueue(LCD_DATA | ctrlr | ctrl, c);
 			}
 			lcd_flush();
 		}
