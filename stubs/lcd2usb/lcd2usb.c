@@ -13,12 +13,12 @@ static int device;
 static void lcd_show(void)
 {
 	printf("|%.16s|\n|%.16s|\n", ddram, ddram + 0x40);
-	fflush(stdout);
 	written = 0;
 }
 
 int libusb_init(void **ctx)
 {
+	setvbuf(stdout, NULL, _IOLBF, 0);
 	*ctx = &device;
 	return 0;
 }
@@ -51,7 +51,6 @@ int libusb_control_transfer(void *handle, unsigned char type, unsigned char requ
 		printf("contrast %d\n", value);
 	else if (request == 0x68)
 		printf("brightness %d\n", value);
-	fflush(stdout);
 	/* only controller 0 has a display */
 	if (!(request & 0x08) || (request & 0x60) == 0x60)
 		return 0;
