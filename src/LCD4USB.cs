@@ -156,8 +156,8 @@ namespace Examples
 		{
 			int Length;
 			object data = null;
-			UsbSetupPacket txHidReportSetupPkt = new UsbSetupPacket((byte)((byte)LibUsbDotNet.Main.UsbRequestType.RequestTypeVendor | (byte)LibUsbDotNet.Main.UsbEndpointDirection.EndpointOut), (byte)request, (short)value, (short)index, (short)0);
-			MyUsbDevice.ControlTransfer(ref txHidReportSetupPkt, data, 0, out Length);
+			UsbSetupPacket setupPacket = new UsbSetupPacket((byte)((byte)LibUsbDotNet.Main.UsbRequestType.RequestTypeVendor | (byte)LibUsbDotNet.Main.UsbEndpointDirection.EndpointOut), (byte)request, (short)value, (short)index, (short)0);
+			MyUsbDevice.ControlTransfer(ref setupPacket, data, 0, out Length);
 		}
 	}
 }
