@@ -155,9 +155,8 @@ namespace Examples
 		private void lcd_send(int request, int value, int index)
 		{
 			int Length;
-			object data = null;
-			UsbSetupPacket setupPacket = new UsbSetupPacket((byte)((byte)LibUsbDotNet.Main.UsbRequestType.RequestTypeVendor | (byte)LibUsbDotNet.Main.UsbEndpointDirection.EndpointOut), (byte)request, (short)value, (short)index, (short)0);
-			MyUsbDevice.ControlTransfer(ref setupPacket, data, 0, out Length);
+			UsbSetupPacket setupPacket = new UsbSetupPacket((byte)((byte)UsbRequestType.RequestTypeVendor | (byte)UsbEndpointDirection.EndpointOut), (byte)request, (short)value, (short)index, 0);
+			MyUsbDevice.ControlTransfer(ref setupPacket, null, 0, out Length);
 		}
 	}
 }
