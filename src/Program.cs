@@ -1,6 +1,5 @@
 using LibUsbDotNet;
 using LibUsbDotNet.Main;
-using Examples;
 using System;
 
 
